@@ -82,7 +82,7 @@ namespace OverControl
 
             var nightAmbient = new GameObject ( "NightAmbientOverride" );
             DontDestroyOnLoad ( nightAmbient );
-            nightAmbient.AddComponent<NightAmbientOverride> ( );
+            nightAmbient.AddComponent<NightLightingClamp> ( );
 
             Debug.Log ( "[OverControl] Startup complete." );
         }
