@@ -19,13 +19,24 @@ public sealed class Sandbox : IDisposable
 
     public Sandbox(string configFolder = null, bool loadPlugins = true)
     {
-        ConfigFolder = configFolder ?? Path.Combine(Path.GetTempPath(), "kithack-tests", Guid.NewGuid().ToString("N"));
+        ConfigFolder = configFolder ?? NewFolder();
         Console.SetOut(_console);
         // A new process would start without these; the toolbar keeps its registry for the process.
         typeof(KitHackModToolbar.ToolbarManager).GetProperty("Instance").SetValue(null, null);
         OverControl.OverControlUI.Visible = false;
         Host.BuildScene();
         if (loadPlugins) Host.LoadPlugins(ConfigFolder);
+    }
+
+    static string NewFolder() => Path.Combine(Path.GetTempPath(), "kithack-tests", Guid.NewGuid().ToString("N"));
+
+    /// <summary>Starts with a .cfg file already saved for that plug-in.</summary>
+    public static Sandbox WithConfig(string guid, string text)
+    {
+        string folder = NewFolder();
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, guid + ".cfg"), text);
+        return new Sandbox(folder);
     }
 
     public string Log => _console.ToString();

@@ -120,7 +120,7 @@ namespace UnityEngine
                 : Kind == "toggle" ? $"toggle [{(On ? "x" : " ")}] {Text.Trim()}"
                 : Kind == "cell" ? $"cell [{(On ? "x" : " ")}] {Text}"
                 : $"button [{Text}]";
-            return Enabled ? text : text + " (disabled)";
+            return Enabled || Kind == "label" ? text : text + " (disabled)";
         }
     }
 
