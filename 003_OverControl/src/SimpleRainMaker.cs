@@ -690,6 +690,7 @@ namespace OverControl
                     Debug.Log("[SimpleRainMaker] Disabled by user setting");
                 _targetIntensity = 0f;
                 ApplyIntensity();
+                UpdateAudio();
                 return;
             }
 
