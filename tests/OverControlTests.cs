@@ -7,16 +7,11 @@ public class OverControlTests
 {
     const string Guid = "com.kithack.overcontrol";
 
-    static string[] Texts => Sandbox.Texts(Sandbox.Window("OverControl"));
+    internal static string[] Texts => Sandbox.Texts(Sandbox.Window("OverControl"));
 
-    /// <summary>The number of the slider drawn after the window's label that starts so.</summary>
-    static int Slider(string label)
-    {
-        var controls = Sandbox.Window("OverControl").Controls;
-        return controls.Skip(controls.FindIndex(c => c.Kind == "label" && c.Text.StartsWith(label))).First(c => c.Kind == "slider").Number;
-    }
+    internal static int Slider(string label) => Sandbox.Slider(Sandbox.Window("OverControl"), label);
 
-    static string Open(Sandbox box) => box.Do("spawn", "run 0.1", "click OverControl", "run 0.1");
+    internal static string Open(Sandbox box) => box.Do("spawn", "run 0.1", "click OverControl", "run 0.1");
 
     [Fact]
     public void The_toolbar_button_opens_the_window_and_auto_time_pushes_its_speed_every_frame()

@@ -55,6 +55,13 @@ public sealed class Sandbox : IDisposable
 
     public static DrawnWindow Window(string title) => Engine.Screen.FirstOrDefault(w => w.Title == title);
 
+    /// <summary>The number of the slider drawn after the label that starts so.</summary>
+    public static int Slider(DrawnWindow window, string label)
+    {
+        var controls = window.Controls;
+        return controls.Skip(controls.FindIndex(c => c.Kind == "label" && c.Text.StartsWith(label))).First(c => c.Kind == "slider").Number;
+    }
+
     public static string[] Texts(DrawnWindow window) => window.Controls.Select(c => c.ToString()).ToArray();
 
     public void Dispose() => Console.SetOut(_stdout);
