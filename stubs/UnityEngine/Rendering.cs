@@ -62,7 +62,6 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width, height;
         public TextureWrapMode wrapMode;
         public FilterMode filterMode = FilterMode.Bilinear;
     }
@@ -71,12 +70,7 @@ namespace UnityEngine
     {
         public Color[] pixels;
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-            pixels = new Color[width * height];
-        }
+        public Texture2D(int width, int height) => pixels = new Color[width * height];
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
@@ -152,7 +146,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public float distance;
-        public Vector3 point;
     }
 
     public static class Physics
@@ -177,7 +170,7 @@ namespace UnityEngine
                 if (!miss && enter <= exit && enter < nearest) nearest = enter;
             }
             if (float.IsPositiveInfinity(nearest)) return false;
-            hitInfo = new RaycastHit { distance = nearest, point = origin + direction * nearest };
+            hitInfo = new RaycastHit { distance = nearest };
             return true;
         }
     }
