@@ -9,6 +9,7 @@ using BepInEx;
 using Crest;
 using OC;
 using UnityEngine;
+using static System.FormattableString;
 
 Host.BuildScene();
 Host.LoadPlugins(Path.Combine(AppContext.BaseDirectory, "BepInEx", "config"));
@@ -115,13 +116,13 @@ public static class Host
         var ocean = UnityEngine.Object.FindObjectOfType<OceanRenderer>();
         var rain = UnityEngine.Object.FindObjectOfType<ParticleSystem>();
         var audio = UnityEngine.Object.FindObjectOfType<AudioSource>();
-        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "hour {0:0.00}, preset {1}", OverCloud.timeOfDay.time, OverCloud.instance.activePreset));
-        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "ambient {0:0.000}, reflection {1:0.000}", RenderSettings.ambientIntensity, RenderSettings.reflectionIntensity));
-        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "ocean height {0:0.000}", ocean.transform.position.y));
+        Console.WriteLine(Invariant($"hour {OverCloud.timeOfDay.time:0.00}, preset {OverCloud.instance.activePreset}"));
+        Console.WriteLine(Invariant($"ambient {RenderSettings.ambientIntensity:0.000}, reflection {RenderSettings.reflectionIntensity:0.000}"));
+        Console.WriteLine(Invariant($"ocean height {ocean.transform.position.y:0.000}"));
         foreach (var value in ocean.OceanMaterial.values.Where(v => v.Key.StartsWith("_LO_")))
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} {1:0.000}", value.Key, value.Value));
-        Console.WriteLine(rain == null ? "rain emitter none" : string.Format(CultureInfo.InvariantCulture,
-            "rain emitter playing {0}, emission {1:0.0}, max particles {2}", rain.isPlaying, rain.emission.rateOverTime.constant, rain.main.maxParticles));
-        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "rain volume {0:0.000}", audio?.volume ?? 0f));
+            Console.WriteLine(Invariant($"  {value.Key} {value.Value:0.000}"));
+        Console.WriteLine(rain == null ? "rain emitter none"
+            : Invariant($"rain emitter playing {rain.isPlaying}, emission {rain.emission.rateOverTime.constant:0.0}, max particles {rain.main.maxParticles}"));
+        Console.WriteLine(Invariant($"rain volume {audio?.volume ?? 0f:0.000}"));
     }
 }

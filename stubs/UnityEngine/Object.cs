@@ -246,7 +246,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> _pendingKeys = new HashSet<KeyCode>();
 
         internal static IEnumerable<Component> Components() =>
-            objects.Where(o => !o.destroyed).SelectMany(o => o.components).Where(c => !c.destroyed).ToList();
+            objects.Where(o => !o.destroyed).SelectMany(o => o.components).Where(c => !c.destroyed);
 
         /// <summary>Everything the last frame's OnGUI drew: windows and areas with their controls.</summary>
         public static IReadOnlyList<DrawnWindow> Screen => IMGUI.drawn;
