@@ -1,11 +1,17 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using BalsaCore.Scenery;
 using Crest;
 using LivingOcean;
 using OC;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class LivingOceanTests
 {
@@ -34,6 +40,50 @@ public class LivingOceanTests
         Assert.NotNull(Sandbox.Find<OceanPresetDriver>());
         Assert.Equal(0.42f, material.GetFloat("_LO_ReflectBlend"));
         Assert.Equal(80f, material.GetFloat("_LO_SpecularPower"));
+    }
+
+    [Fact]
+    public void A_mod_assembly_with_a_missing_dependency_does_not_stop_the_search_for_the_ocean()
+    {
+        // The mod comes in as a startup hook, so it is loaded before the example's own assemblies.
+        var core = typeof(object).Assembly;
+        var missing = new PersistedAssemblyBuilder(new AssemblyName("MissingDependency"), core).DefineDynamicModule("MissingDependency").DefineType("Base", TypeAttributes.Public);
+        missing.CreateType();
+        var mod = new PersistedAssemblyBuilder(new AssemblyName("BrokenMod"), core);
+        var module = mod.DefineDynamicModule("BrokenMod");
+        module.DefineType("Mod", TypeAttributes.Public, missing).CreateType();
+        var hook = module.DefineType("StartupHook", TypeAttributes.Public);
+        hook.DefineMethod("Initialize", MethodAttributes.Public | MethodAttributes.Static).GetILGenerator().Emit(OpCodes.Ret);
+        hook.CreateType();
+        string modPath = Path.Combine(Path.GetTempPath(), "kithack-tests", Guid.NewGuid().ToString("N") + ".dll");
+        Directory.CreateDirectory(Path.GetDirectoryName(modPath));
+        using (var file = File.Create(modPath)) mod.Save(file);
+
+        var start = new ProcessStartInfo("dotnet") { ArgumentList = { Path.Combine(AppContext.BaseDirectory, "example.dll") }, RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.Environment["DOTNET_STARTUP_HOOKS"] = modPath;
+        using var host = Process.Start(start);
+        host.StandardInput.Write("run 1\nstate\n");
+        host.StandardInput.Close();
+        string output = host.StandardOutput.ReadToEnd();
+        host.WaitForExit();
+        Assert.Contains("_LO_ReflectBlend 0.500", output);
+    }
+
+    [Fact]
+    public void After_a_scene_change_destroys_the_ocean_the_controller_finds_and_drives_the_next_one()
+    {
+        using var box = Sandbox.WithConfig(LivingOceanPlugin.PluginGuid, TenMinuteTides);
+        box.Do("run 1");
+        Object.Destroy(Ocean.gameObject);
+        box.Do("run 1");
+        var water = new GameObject("Ocean");
+        var material = new Material(Shader.Find("Crest/Ocean"));
+        water.AddComponent<OceanRenderer>().OceanMaterial = material;
+        water.AddComponent<Scn_OceanWater>().Preset = ScriptableObject.CreateInstance<OceanWaterPresetSO>();
+        water.GetComponent<Scn_OceanWater>().Preset.surfaceFX.reflectBlend = 0.42f;
+        box.Do("run 150");
+        Assert.Equal(0.42f, material.GetFloat("_LO_ReflectBlend"));
+        Assert.Equal(2.0, water.transform.position.y, 1);
     }
 
     [Fact]

@@ -23,10 +23,16 @@ namespace LivingOcean
 
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
+                    // An assembly with a type that cannot load (a mod missing a dependency) still
+                    // gives the types that did load; the failed ones are null.
+                    Type[] types;
+                    try { types = asm.GetTypes(); }
+                    catch (ReflectionTypeLoadException e) { types = e.Types; }
+
                     // Matches by simple name only, so the first loaded type called OceanRenderer
                     // in any assembly wins.
-                    Type t = asm.GetTypes()
-                        .FirstOrDefault(x => x.Name == "OceanRenderer");
+                    Type t = types
+                        .FirstOrDefault(x => x != null && x.Name == "OceanRenderer");
                     if (t != null)
                     {
                         _oceanRendererType = t;

@@ -45,7 +45,8 @@ namespace LivingOcean
                 yield return null;
             }
 
-            _presetDriver = gameObject.AddComponent<OceanPresetDriver>();
+            // A later ocean, after a scene change, reuses the driver made for the first one.
+            if (_presetDriver == null) _presetDriver = gameObject.AddComponent<OceanPresetDriver>();
             _presetDriver.Init(_ocean);
 
             // Tide phase is measured from this moment, so the cycle starts at mean level and
@@ -101,7 +102,22 @@ namespace LivingOcean
 
         private void ApplyTides()
         {
-            if (!Plugin.EnableTides.Value || _ocean == null) return;
+            // A scene change that destroys the ocean starts the search for the next one.
+            if (_ocean == null)
+            {
+                _ready = false;
+                StartCoroutine(InitRoutine());
+                return;
+            }
+
+            if (!Plugin.EnableTides.Value)
+            {
+                // Switching tides off takes the last offset back out, so the ocean returns to its
+                // own level.
+                ((MonoBehaviour)_ocean).transform.localPosition -= new Vector3(0f, _lastAppliedOffset, 0f);
+                _lastAppliedOffset = 0f;
+                return;
+            }
 
             double elapsed = Time.timeAsDouble - _start;
             double period = Plugin.ConfigTidePeriod.Value * 60.0;
