@@ -81,6 +81,21 @@ public class RainTests
     }
 
     [Fact]
+    public void OverCloudRainController_sets_its_emitter_up_again_under_a_camera_that_replaces_a_destroyed_one()
+    {
+        using var box = new Sandbox(loadPlugins: false);
+        OverCloud.instance.activePreset = "Storm";
+        new GameObject("Rain").AddComponent<OverCloudRainController>();
+        box.Do("run 1");
+        Object.Destroy(Camera.main.gameObject);
+        box.Do("run 1");
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        box.Do("run 2");
+        Assert.Equal(camera.transform.position + Vector3.up * 14f, Rain.transform.position);
+        Assert.InRange(Rain.emission.rateOverTime.constant, 2000f, 2200f);
+    }
+
+    [Fact]
     public void A_preset_missing_from_OverClouds_list_falls_back_to_its_target_precipitation()
     {
         using var box = new Sandbox();
@@ -142,7 +157,7 @@ public class RainTests
         Assert.Equal(2.2f, Rain.main.gravityModifier.constant);
         box.Do("click Reset to Defaults");
         string cfg = box.Config(Guid);
-        foreach (string entry in new[] { "EmissionRate = 5000", "SpeedMin = 12", "SpeedMax = 18", "Gravity = 1.5", "AreaSize = 35", "Height = 30" })
+        foreach (string entry in new[] { "EmissionRate = 8000", "SpeedMin = 15", "SpeedMax = 22", "Gravity = 1.8", "AreaSize = 40", "Height = 35" })
             Assert.Contains(entry, cfg);
         box.Do("key F9");
         Assert.Null(Area("Rain Tweaker"));

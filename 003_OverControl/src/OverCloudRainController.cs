@@ -44,7 +44,7 @@ namespace OverControl
             DontDestroyOnLoad ( gameObject );
 
             // Both setup steps need Camera.main. Without a camera, rain and probe stay null and
-            // LateUpdate only ramps the target rate to zero.
+            // LateUpdate tries again each frame.
             SetupProbe ( );
             SetupParticles ( );
         }
@@ -102,6 +102,13 @@ namespace OverControl
 
         void LateUpdate ( )
         {
+            // A camera made later, or one that replaces a destroyed camera with the emitter under
+            // it, gets the emitter and probe set up again.
+            if ( rain == null )
+                SetupParticles ( );
+            if ( probe == null )
+                SetupProbe ( );
+
             // Setting the target to zero here still eases the rain out instead of cutting it off
             // at once.
             if (

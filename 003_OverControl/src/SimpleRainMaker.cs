@@ -982,6 +982,11 @@ namespace OverControl
             // Destroy old particles completely
             if (_rainParticles != null)
             {
+                // The material, and the streak texture when the bundle gave no rain texture or
+                // material, are made anew with each emitter, so the old ones go with it.
+                if (_rainMaterial == null && _rainTexture == null && _rainRenderer.material.mainTexture != null)
+                    Destroy(_rainRenderer.material.mainTexture);
+                Destroy(_rainRenderer.material);
                 Destroy(_rainParticles.gameObject);
                 _rainParticles = null;
                 _rainRenderer = null;
@@ -1084,8 +1089,8 @@ namespace OverControl
                 GUILayout.Label($"B: {rainColor.b:F2}");
                 rainColor.b = GUILayout.HorizontalSlider(rainColor.b, 0f, 1f);
 
-                GUILayout.Label($"Alpha: {rainColor.a:F2}");
-                rainColor.a = GUILayout.HorizontalSlider(rainColor.a, 0f, 1f);
+                GUILayout.Label($"Alpha: {rainAlpha:F2}");
+                rainAlpha = GUILayout.HorizontalSlider(rainAlpha, 0f, 1f);
 
                 GUILayout.Space(10);
                 // Rebuilds the system so the slider values that are read only at creation take
@@ -1096,6 +1101,11 @@ namespace OverControl
                     Debug.Log("[SimpleRainMaker] Recreating rain with new settings...");
                     if (_rainParticles != null)
                     {
+                        // The material, and the streak texture when the bundle gave no rain texture or
+                        // material, are made anew with each emitter, so the old ones go with it.
+                        if (_rainMaterial == null && _rainTexture == null && _rainRenderer.material.mainTexture != null)
+                            Destroy(_rainRenderer.material.mainTexture);
+                        Destroy(_rainRenderer.material);
                         Destroy(_rainParticles.gameObject);
                         _rainParticles = null;
                     }
@@ -1107,15 +1117,16 @@ namespace OverControl
                 // pressed.
                 if (GUILayout.Button("Reset to Defaults"))
                 {
-                    rainEmissionRate = 5000f;
+                    rainEmissionRate = 8000f;
                     rainDropSize = 0.015f;
                     rainStretchScale = 3.5f;
-                    rainSpeedMin = 12f;
-                    rainSpeedMax = 18f;
-                    rainGravity = 1.5f;
-                    rainAreaSize = 35f;
-                    rainHeight = 30f;
-                    rainColor = new Color(0.85f, 0.92f, 1f, 0.5f);
+                    rainSpeedMin = 15f;
+                    rainSpeedMax = 22f;
+                    rainGravity = 1.8f;
+                    rainAreaSize = 40f;
+                    rainHeight = 35f;
+                    rainColor = new Color(0.9f, 0.95f, 1f, 0.25f);
+                    rainAlpha = 0.25f;
                 }
 
                 GUILayout.EndArea();
