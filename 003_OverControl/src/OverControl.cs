@@ -23,7 +23,7 @@ namespace OverControl
             Logger.LogInfo ( "[OverControl] Loaded — waiting for game systems..." );
 
             // Create the bootstrap watcher that waits for all dependencies
-            var watcher = gameObject.AddComponent<OverControlBootstrap> ( );
+            gameObject.AddComponent<OverControlBootstrap> ( );
         }
     }
 

@@ -536,7 +536,7 @@ namespace OverControl
                             float xAlpha = Mathf.Exp(-xPos * xPos * 3f);
 
                             // Strong fade at top and bottom for streak/trail effect
-                            float yPos = (float)y / 128f;
+                            float yPos = y / 128f;
                             float yAlpha = 1f;
                             if (yPos < 0.15f)
                                 yAlpha = Mathf.SmoothStep(0f, 1f, yPos / 0.15f);
@@ -898,8 +898,7 @@ namespace OverControl
                     {
                         // The cast unboxes, so it needs the field to hold a float. Any other type
                         // throws here.
-                        float precip = (float)precipField.GetValue(preset);
-                        return precip;
+                        return (float)precipField.GetValue(preset);
                     }
                 }
             }
@@ -921,8 +920,7 @@ namespace OverControl
             var emission = _rainParticles.emission;
             // Emission scales linearly with the smoothed intensity, for example 8000 × 0.4 = 3200
             // particles per second.
-            float targetEmission = rainEmissionRate * _currentIntensity;
-            emission.rateOverTime = targetEmission;
+            emission.rateOverTime = rainEmissionRate * _currentIntensity;
 
             // Play/stop based on intensity
             if (_targetIntensity > 0.01f)
@@ -948,9 +946,8 @@ namespace OverControl
                 return;
 
             // Position rain above camera
-            Vector3 newPos = camera.transform.position + Vector3.up * rainHeight;
             // The emitter sits rainHeight metres straight above the camera each frame.
-            _rainParticles.transform.position = newPos;
+            _rainParticles.transform.position = camera.transform.position + Vector3.up * rainHeight;
 
             // Rain always falls DOWN (no rotation)
             _rainParticles.transform.rotation = Quaternion.identity;
@@ -1006,8 +1003,7 @@ namespace OverControl
             // Runs every frame, so alpha changes apply without a rebuild.
             if (_rainRenderer != null && _rainRenderer.material != null)
             {
-                Color alphaColor = new Color(rainColor.r, rainColor.g, rainColor.b, rainAlpha);
-                _rainRenderer.material.color = alphaColor;
+                _rainRenderer.material.color = new Color(rainColor.r, rainColor.g, rainColor.b, rainAlpha);
             }
         }
 
