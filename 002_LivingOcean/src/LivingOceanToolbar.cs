@@ -14,10 +14,10 @@ namespace LivingOcean
             // Channels above 1 are cast straight to bytes, giving the solid icon colour (20, 130,
             // 255).
             var col = new Color(20, 130, 255);
-            var py = new Color32[1024];
-            for (int i = 0; i < py.Length; i++)
-                py[i] = new Color32((byte)col.r, (byte)col.g, (byte)col.b, 255);
-            _icon.SetPixels32(py);
+            var pixels = new Color32[1024];
+            for (int i = 0; i < pixels.Length; i++)
+                pixels[i] = new Color32((byte)col.r, (byte)col.g, (byte)col.b, 255);
+            _icon.SetPixels32(pixels);
             _icon.Apply();
 
             // When no toolbar manager exists the button is skipped and the hotkey is the only

@@ -472,7 +472,7 @@ namespace OverControl
             Debug.Log("[SimpleRainMaker] Using Billboard mode for rain particles");
 
             // Create material - try Rain Maker material first, then image-based, then procedural
-            Material fallbackMat = null;
+            Material particleMat = null;
             // Alpha comes from the config value, not from rainColor.a.
             Color rainVisibility = new Color(rainColor.r, rainColor.g, rainColor.b, rainAlpha);
 
@@ -482,13 +482,13 @@ namespace OverControl
                 Debug.Log("[SimpleRainMaker] Using Rain Maker material from asset bundle");
                 // A copy, so changes to color and texture do not touch the asset held by the
                 // bundle.
-                fallbackMat = new Material(_rainMaterial);
-                fallbackMat.color = rainVisibility; // Match the configured color and alpha
+                particleMat = new Material(_rainMaterial);
+                particleMat.color = rainVisibility; // Match the configured color and alpha
 
                 // Apply Rain Maker texture if available
-                if (_rainTexture != null && fallbackMat.HasProperty("_MainTex"))
+                if (_rainTexture != null && particleMat.HasProperty("_MainTex"))
                 {
-                    fallbackMat.mainTexture = _rainTexture;
+                    particleMat.mainTexture = _rainTexture;
                     Debug.Log("[SimpleRainMaker] Applied Rain Maker texture to material");
                 }
             }
@@ -502,16 +502,16 @@ namespace OverControl
 
                 if (rainShader != null)
                 {
-                    fallbackMat = new Material(rainShader);
-                    fallbackMat.mainTexture = _rainTexture;
-                    fallbackMat.color = rainVisibility; // Semi-transparent
+                    particleMat = new Material(rainShader);
+                    particleMat.mainTexture = _rainTexture;
+                    particleMat.color = rainVisibility; // Semi-transparent
                     // 3000 is Unity's Transparent queue, drawn after opaque geometry.
-                    fallbackMat.renderQueue = 3000;
+                    particleMat.renderQueue = 3000;
                     Debug.Log($"[SimpleRainMaker] Using Rain Maker texture with shader: {rainShader.name}");
                 }
             }
 
-            if (fallbackMat == null)
+            if (particleMat == null)
             {
                 // Last resort: procedural streak texture with configured opacity
                 Debug.Log("[SimpleRainMaker] Creating procedural streak material");
@@ -522,7 +522,7 @@ namespace OverControl
 
                 if (alphaShader != null)
                 {
-                    fallbackMat = new Material(alphaShader);
+                    particleMat = new Material(alphaShader);
 
                     // Create STREAK texture (vertical line with fade)
                     var streakTex = new Texture2D(16, 128, TextureFormat.RGBA32, false);
@@ -558,25 +558,25 @@ namespace OverControl
                     streakTex.wrapMode = TextureWrapMode.Clamp;
                     streakTex.filterMode = FilterMode.Bilinear;
 
-                    fallbackMat.mainTexture = streakTex;
-                    fallbackMat.color = rainVisibility; // Match the configured color and alpha
-                    fallbackMat.renderQueue = 3000; // After world geometry
+                    particleMat.mainTexture = streakTex;
+                    particleMat.color = rainVisibility; // Match the configured color and alpha
+                    particleMat.renderQueue = 3000; // After world geometry
                     // Configure material for proper transparency
-                    if (fallbackMat.HasProperty("_Mode"))
+                    if (particleMat.HasProperty("_Mode"))
                     {
-                        fallbackMat.SetFloat("_Mode", 3); // Transparent mode
+                        particleMat.SetFloat("_Mode", 3); // Transparent mode
                     }
-                    if (fallbackMat.HasProperty("_SrcBlend"))
+                    if (particleMat.HasProperty("_SrcBlend"))
                     {
-                        fallbackMat.SetFloat("_SrcBlend", 5); // SrcAlpha
+                        particleMat.SetFloat("_SrcBlend", 5); // SrcAlpha
                     }
-                    if (fallbackMat.HasProperty("_DstBlend"))
+                    if (particleMat.HasProperty("_DstBlend"))
                     {
-                        fallbackMat.SetFloat("_DstBlend", 10); // OneMinusSrcAlpha
+                        particleMat.SetFloat("_DstBlend", 10); // OneMinusSrcAlpha
                     }
-                    if (fallbackMat.HasProperty("_ZWrite"))
+                    if (particleMat.HasProperty("_ZWrite"))
                     {
-                        fallbackMat.SetFloat("_ZWrite", 0); // Don't write to depth buffer
+                        particleMat.SetFloat("_ZWrite", 0); // Don't write to depth buffer
                     }
 
                     Debug.Log($"[SimpleRainMaker] Created streak texture with shader: {alphaShader.name} | Alpha: {rainAlpha:F2}");
@@ -585,12 +585,12 @@ namespace OverControl
                 {
                     Debug.LogError("[SimpleRainMaker] Could not find any suitable shader!");
                     // Reached only when none of the particle shaders exist.
-                    fallbackMat = new Material(Shader.Find("Unlit/Color"));
-                    fallbackMat.color = rainVisibility; // Match the configured color and alpha
+                    particleMat = new Material(Shader.Find("Unlit/Color"));
+                    particleMat.color = rainVisibility; // Match the configured color and alpha
                 }
             }
 
-            _rainRenderer.material = fallbackMat;
+            _rainRenderer.material = particleMat;
 
             // Color over lifetime (fade in/out) - preserves original alpha
             var colorOverLifetime = _rainParticles.colorOverLifetime;
