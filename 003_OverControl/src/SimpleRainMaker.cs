@@ -979,11 +979,7 @@ namespace OverControl
             // Destroy old particles completely
             if (_rainParticles != null)
             {
-                // The material, and the streak texture when the bundle gave no rain texture or
-                // material, are made anew with each emitter, so the old ones go with it.
-                if (_rainMaterial == null && _rainTexture == null && _rainRenderer.material.mainTexture != null)
-                    Destroy(_rainRenderer.material.mainTexture);
-                Destroy(_rainRenderer.material);
+                DestroyRainMaterial();
                 Destroy(_rainParticles.gameObject);
                 _rainParticles = null;
                 _rainRenderer = null;
@@ -993,6 +989,17 @@ namespace OverControl
             CreateRainParticleSystem();
 
             Debug.Log("[SimpleRainMaker] Rain recreation complete!");
+        }
+
+        /// <summary>
+        /// The material, and the streak texture when the bundle gave no rain texture or material,
+        /// are made anew with each emitter, so a rebuild destroys the old ones with it.
+        /// </summary>
+        private void DestroyRainMaterial()
+        {
+            if (_rainMaterial == null && _rainTexture == null && _rainRenderer.material.mainTexture != null)
+                Destroy(_rainRenderer.material.mainTexture);
+            Destroy(_rainRenderer.material);
         }
 
         /// <summary>
@@ -1097,11 +1104,7 @@ namespace OverControl
                     Debug.Log("[SimpleRainMaker] Recreating rain with new settings...");
                     if (_rainParticles != null)
                     {
-                        // The material, and the streak texture when the bundle gave no rain texture or
-                        // material, are made anew with each emitter, so the old ones go with it.
-                        if (_rainMaterial == null && _rainTexture == null && _rainRenderer.material.mainTexture != null)
-                            Destroy(_rainRenderer.material.mainTexture);
-                        Destroy(_rainRenderer.material);
+                        DestroyRainMaterial();
                         Destroy(_rainParticles.gameObject);
                         _rainParticles = null;
                     }
